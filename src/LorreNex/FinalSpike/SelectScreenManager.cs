@@ -131,6 +131,7 @@ namespace LorreNex.FinalSpike
             else
                 NumCols = 4;
 
+            selectLoadSequence = DOTween.Sequence();
             PlaceScreenElements();
             MakeGrid();
             MoveScreenElements(0.1f);
@@ -263,7 +264,6 @@ namespace LorreNex.FinalSpike
         //Screen Formation
         void MakeGrid()
         {
-            selectLoadSequence = DOTween.Sequence();
 
             grid2DArray = new GameObject[NumCols, NumRows];
 
@@ -362,7 +362,7 @@ namespace LorreNex.FinalSpike
             seq.Insert(1.4f + moveCompletionTime, GameObject.Find("CharaSelectBanner").transform.DOShakePosition(0.5f, 30, 30, 90, false, true));
             seq.InsertCallback(1.4f + moveCompletionTime, delegate () { AudioManager.instance.PlaySFX("SelectSlam"); });
 
-            seq.AppendCallback(delegate () { AudioManager.PlayMusic(true); });
+            seq.AppendCallback(delegate () { AudioManager.PlayMusic(true, true, 1f); });
             seq.AppendCallback(delegate { SetSelectState(SelectScreenStates.CHARASELECT); });
 
             seq.Play();

@@ -1,0 +1,7 @@
+namespace Example
+{
+    internal static partial class Scenes
+    {
+        private static void SelectScreen() { }
+    }
+}
