@@ -90,9 +90,10 @@ namespace UnityEngine
             Component c = (Component)Activator.CreateInstance(type, true);
             c.gameObject = this;
             components.Add(c);
-            foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type r in new[] { req.m_Type0, req.m_Type1 })
-                    if (r != null && GetComponent(r) == null) AddComponent(r);
+            if (!isAsset)
+                foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
+                    foreach (Type r in new[] { req.m_Type0, req.m_Type1 })
+                        if (r != null && GetComponent(r) == null) AddComponent(r);
             Host.ComponentAdded(c);
             return c;
         }

@@ -161,7 +161,7 @@ namespace UnityEngine
             if (typeof(Object).IsAssignableFrom(type))
             {
                 string path = v.GetString();
-                if (!path.StartsWith("#")) return typeof(Resources).GetMethod("Load", new[] { typeof(string) }).MakeGenericMethod(type == typeof(Object) ? typeof(Object) : type).Invoke(null, new object[] { path });
+                if (!path.StartsWith("#")) return typeof(Resources).GetMethods().First(m => m.Name == "Load" && m.IsGenericMethod).MakeGenericMethod(type == typeof(Object) ? typeof(Object) : type).Invoke(null, new object[] { path });
                 Transform t = path.Length == 1 ? root.transform : root.transform.Find(path.Substring(1));
                 return type == typeof(GameObject) ? t.gameObject : (object)t.gameObject.GetComponent(type);
             }

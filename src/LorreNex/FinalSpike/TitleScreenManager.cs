@@ -153,6 +153,7 @@ namespace LorreNex.FinalSpike
 
                 //Write out match settings
                 FileIOUtil.WriteJsonToFile(Application.streamingAssetsPath + "/MatchSettings.json", newJsonData);
+                gamePrefs = newJsonData;
 
                 LoadOptionChanges();
             }
