@@ -66,8 +66,12 @@ namespace Example
             float value = hasValue ? float.Parse(parts[parts.Length - 1], CultureInfo.InvariantCulture) : 0;
             GameObject target = GameObject.Find(name);
             if (target == null) { Console.WriteLine("click: no active object named " + name); return; }
+            if (target.GetComponent<Selectable>() is Selectable s && !s.IsInteractable()) { Console.WriteLine("click: " + name + " is not interactable"); return; }
+            var pointer = new PointerEventData(EventSystem.current);
+            foreach (IPointerEnterHandler h in target.GetComponents<IPointerEnterHandler>()) h.OnPointerEnter(pointer);
+            foreach (IPointerDownHandler h in target.GetComponents<IPointerDownHandler>()) h.OnPointerDown(pointer);
             if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(target);
-            if (target.GetComponent<Button>() is Button button && button.interactable) button.onClick.Invoke();
+            if (target.GetComponent<Button>() is Button button) button.onClick.Invoke();
             if (target.GetComponent<Toggle>() is Toggle toggle) toggle.isOn = !toggle.isOn;
             if (target.GetComponent<Slider>() is Slider slider && hasValue) slider.value = slider.minValue + value * (slider.maxValue - slider.minValue);
             if (target.GetComponent<Dropdown>() is Dropdown dropdown && hasValue) dropdown.value = (int)value;

@@ -47,8 +47,7 @@ namespace UnityEngine
         public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
         public static T[] FindObjectsOfType<T>() where T : Object
         {
-            return Host.LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components)
-                .Where(c => !(c is Behaviour b) || b.enabled).Cast<Object>().Append(null).OfType<T>().ToArray();
+            return Host.LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<T>().ToArray();
         }
     }
 
