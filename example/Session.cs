@@ -4,6 +4,7 @@
  */
 using System;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Text;
 using LorreNex.FinalSpike;
@@ -24,6 +25,8 @@ namespace Example
         {
             Scenes.Register();
             Host.Reset(1);
+            // Only the title writes the match settings that a match reads: open it first when they are missing.
+            if (scene != "Title" && !File.Exists(Path.Combine(Application.streamingAssetsPath, "MatchSettings.json"))) Host.LoadScene("Title");
             Host.LoadScene(scene);
         }
 

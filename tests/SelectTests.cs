@@ -37,8 +37,9 @@ namespace Tests
         [Fact]
         public void PracticeModeDrivesBothArrowsFromPlayerOne()
         {
-            GameManager.CurrentGameType = GameType.PRACTICE;
-            string shown = Play("SelectScreen", "wait 150", "tap K", "wait 2", "show");
+            string shown = Play("Title", "wait 110", "tap Tab", "wait 180", "click StartBtn", "wait 60", "click PracticeBtn", "wait 120");
+            Assert.Equal("SelectScreen", Host.ActiveScene);
+            shown = Run("wait 150", "tap K", "wait 2", "show");
             Assert.Contains("PRACTICE MODE", shown);
             Assert.Null(Manager.currentSelectedCharacters[1]);
             Assert.Null(GameObject.Find("P2Icon"));

@@ -159,7 +159,7 @@ namespace DG.Tweening
             return To(t, () => t.text ?? "", s => t.text = s, endValue, duration, (a, b, p) =>
             {
                 int n = p >= 1 ? b.Length : (int)(b.Length * p);
-                return b.Substring(0, n) + (a.Length > n ? a.Substring(n) : "");
+                return p >= 1 ? b : b.Substring(0, n) + (a.Length > n ? a.Substring(n) : "");
             });
         }
 

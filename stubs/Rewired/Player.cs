@@ -28,7 +28,8 @@ namespace Rewired
 
         private bool Down(InputAction action, bool up = false)
         {
-            bool now = Value(action, Host.HeldKeys) != 0, before = Value(action, Host.PreviousKeys) != 0;
+            bool now = Value(action, Time.inFixedStep && !up ? ReInput.heldSinceFixed : Host.HeldKeys) != 0;
+            bool before = Value(action, Time.inFixedStep ? ReInput.heldAtFixed : Host.PreviousKeys) != 0;
             return up ? before && !now : now && !before;
         }
 

@@ -47,10 +47,15 @@ namespace Rewired
         private static List<Player> playerList;
         private static readonly List<Joystick> joysticks = new List<Joystick>();
         private static string scene;
+        // Rewired's FixedUpdate loop: in a fixed step, a key held in any frame since the last fixed step reads as pressed,
+        // against the keys held at the last fixed step.
+        internal static readonly HashSet<KeyCode> heldSinceFixed = new HashSet<KeyCode>(), heldAtFixed = new HashSet<KeyCode>();
 
         static ReInput()
         {
-            Host.ResetHooks += () => { config = null; scene = null; joysticks.Clear(); };
+            Host.ResetHooks += () => { config = null; scene = null; joysticks.Clear(); heldSinceFixed.Clear(); heldAtFixed.Clear(); };
+            Host.FrameStart += () => heldSinceFixed.UnionWith(Host.HeldKeys);
+            Host.PhysicsStep += () => { heldAtFixed.Clear(); heldAtFixed.UnionWith(Host.HeldKeys); heldSinceFixed.Clear(); };
         }
 
         // Loads the configuration on first use. Like Rewired's Input Manager placed in each scene, every scene starts with all
