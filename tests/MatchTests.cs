@@ -232,6 +232,22 @@ namespace Tests
         }
 
         [Fact]
+        public void ASpikePastTheScreenEdgeIsOutOfBoundsAndTheOpponentServes()
+        {
+            // P1 turns left, sets the ball back over the own court, runs after it and spikes it past the screen's left edge.
+            string shown = Match(Join(Ready, new[] { "down D", "wait 5", "up D", "wait 20", "tap A", "wait 20" }, SetServe,
+                new[] { "wait 10", "down A", "wait 19", "up A", "down W", "wait 8", "tap F", "up W", "wait 95", "show" }));
+            Assert.Contains("BGText: P1 Out of Bounds!", shown);
+            Assert.Contains("Ball: (-34.20, -8.10) OUTOFBOUNDS", shown);
+            Assert.Contains("BallGroundHit_Hard", shown);
+            shown = Run("wait 200", "show");
+            Assert.Contains("P2ServeLineText: SERVE!", shown);
+            Assert.Contains("Ball: (10.00, -1.50) WAITING", shown);
+            Assert.Equal(0, GameManager.P1TeamScore + GameManager.P2TeamScore);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
         public void ASecondSpikePressNearTheBallSlowsTimeAndZooms()
         {
             Match(Join(Ready, SetServe, SpikeOver, new[] { "wait 1", "tap F", "wait 3" }));
