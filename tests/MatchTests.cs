@@ -19,6 +19,9 @@ namespace Tests
         private static readonly string[] SpikeOver = { "wait 10", "down D", "wait 15", "up D", "down W", "wait 8", "tap F", "up W" };
         // P1 jumps into the waiting ball and spikes it into the net; it drops on P1's side.
         private static readonly string[] IntoNet = { "down W", "wait 15", "tap F", "wait 3", "up W", "wait 90" };
+        // P1 turns left, sets the ball back over the own court, runs after it and spikes it past the screen's left edge.
+        private static readonly string[] SpikeOut = Join(new[] { "down D", "wait 5", "up D", "wait 20", "tap A", "wait 20" }, SetServe,
+            new[] { "wait 10", "down A", "wait 19", "up A", "down W", "wait 8", "tap F", "up W", "wait 95" });
         // P1 keeps the ball bouncing on the head for a while; it drops on P1's side.
         private static readonly string[] Dribble = { "down W", "wait 30", "up W", "wait 150" };
 
@@ -235,8 +238,7 @@ namespace Tests
         public void ASpikePastTheScreenEdgeIsOutOfBoundsAndTheOpponentServes()
         {
             // P1 turns left, sets the ball back over the own court, runs after it and spikes it past the screen's left edge.
-            string shown = Match(Join(Ready, new[] { "down D", "wait 5", "up D", "wait 20", "tap A", "wait 20" }, SetServe,
-                new[] { "wait 10", "down A", "wait 19", "up A", "down W", "wait 8", "tap F", "up W", "wait 95", "show" }));
+            string shown = Match(Join(Ready, SpikeOut, new[] { "show" }));
             Assert.Contains("BGText: P1 Out of Bounds!", shown);
             Assert.Contains("Ball: (-34.20, -8.10) OUTOFBOUNDS", shown);
             Assert.Contains("BallGroundHit_Hard", shown);
@@ -274,6 +276,16 @@ namespace Tests
             Assert.Contains("P1: (-10.00, -9.00) LOSE", shown);
             Assert.Equal(GameStates.GAMEEND, GameManager.Instance.CurrentGameState);
             Assert.Equal(1, GameManager.P2TeamScore);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void ABallOutAfterTimeUpWithEqualScoresEndsInADraw()
+        {
+            string shown = Match("MiamiBeach", Settings.Replace("\"TimeLimit\":300", "\"TimeLimit\":1"), GameType.VS_SINGLES, Join(Ready, SpikeOut, new[] { "show" }));
+            Assert.Contains("BannerText(Clone): IT'S A DRAW GAME!", shown);
+            Assert.Contains("P1: (-14.16, -9.00) LOSE", shown);
+            Assert.Contains("P2: (10.00, -9.00) LOSE", shown);
             Assert.Empty(Host.Exceptions);
         }
 
