@@ -62,6 +62,7 @@ namespace Example
         /// The managers of every scene: audio with its mixer, preferences, controllers and their glyphs, the event system, a camera.
         public static AudioManager Managers(bool playMusic, Slider sfxSlider = null, Slider musicSlider = null)
         {
+            IntroloopPlayer.Instance.introloopSettings.logInformation = true;
             var mixer = new AudioMixer("Mixer", new[] { "Master", "Master/Music", "Master/SFX" }, new[] { "Normal", "Paused" });
             AudioManager audio = Obj("AudioManager", null, typeof(AudioManager)).GetComponent<AudioManager>();
             Obj("Music", audio.gameObject, typeof(AudioSource));

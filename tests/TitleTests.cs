@@ -164,6 +164,17 @@ namespace Tests
         }
 
         [Fact]
+        public void LoopingMusicPlaysThroughIntroloopWhoseLoggerSaysSo()
+        {
+            TextWriter console = System.Console.Out;
+            var log = new StringWriter();
+            System.Console.SetOut(log);
+            try { Assert.Contains("music: Title Theme: Playing", Play("Title", "wait 90", "show")); }
+            finally { System.Console.SetOut(console); }
+            Assert.Contains("[Introloop] Playing Title Theme", log.ToString());
+        }
+
+        [Fact]
         public void PromptsShowKeyboardGlyphsThenGamepadGlyphsAfterConnect()
         {
             Play("Title", "wait 30");
