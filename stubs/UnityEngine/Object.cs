@@ -29,7 +29,6 @@ namespace UnityEngine
 
         public static void Destroy(Object obj, float t = 0f) { if (obj != null) Host.QueueDestroy(obj, t); }
 
-        public static T Instantiate<T>(T original) where T : Object { return Host.Clone(original, null, false, null); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return Instantiate(original, parent, false); }
         public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object
         {
@@ -124,8 +123,7 @@ namespace UnityEngine
             }
             return Host.LiveObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
-        public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-        public static GameObject[] FindGameObjectsWithTag(string tag) { return Host.LiveObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray(); }
+        public static GameObject FindGameObjectWithTag(string tag) { return Host.LiveObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy); }
     }
 
     public class Component : Object
@@ -165,13 +163,9 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public static void print(object message) { Debug.Log(message); }
-
         public void Invoke(string methodName, float time) { Host.AddInvoke(this, methodName, time, -1f); }
         public void InvokeRepeating(string methodName, float time, float repeatRate) { Host.AddInvoke(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { Host.invokes.RemoveAll(i => i.owner == this); }
         public void CancelInvoke(string methodName) { Host.invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
-        public bool IsInvoking() { return Host.invokes.Any(i => i.owner == this); }
         public bool IsInvoking(string methodName) { return Host.invokes.Any(i => i.owner == this && i.method == methodName); }
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Host.StartCoroutine(this, routine, null); }
@@ -182,7 +176,6 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine) { Host.coroutines.RemoveAll(c => c.owner == this && c.stack.Contains(routine)); }
         public void StopCoroutine(Coroutine routine) { Host.coroutines.Remove(routine); }
         public void StopCoroutine(string methodName) { Host.coroutines.RemoveAll(c => c.owner == this && c.methodName == methodName); }
-        public void StopAllCoroutines() { Host.coroutines.RemoveAll(c => c.owner == this); }
     }
 
     public class YieldInstruction { }
@@ -193,7 +186,7 @@ namespace UnityEngine
         internal string methodName;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal float waitUntil;
-        internal bool realtime, done;
+        internal bool done;
         internal Coroutine waitingFor;
     }
 

@@ -69,7 +69,6 @@ namespace UnityEngine
         }
 
         public void Translate(Vector3 translation) { position = position + Rotate(rotation, translation); }
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
         public void Rotate(Vector3 eulers) { localRot = Multiply(localRot, Quaternion.Euler(eulers)); }
         public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
 
