@@ -290,6 +290,18 @@ namespace Tests
         }
 
         [Fact]
+        public void WithNoTimeLimitOnlyTheScoreLimitEndsTheMatch()
+        {
+            string shown = Match("MiamiBeach", Settings.Replace("\"TimeLimit\":300", "\"TimeLimit\":-1"), GameType.VS_SINGLES,
+                Join(Ready, IntoNet, new[] { "wait 200", "show" }));
+            Assert.Contains("Timer: ∞", shown);
+            Assert.Contains("P2Score: 1", shown);
+            Assert.Contains("Ball: (10.00, -1.50) WAITING", shown);
+            Assert.Equal(GameStates.PLAY, GameManager.Instance.CurrentGameState);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
         public void WithTheTwoPointRuleAOnePointLeadAtTimeUpDoesNotEndTheMatch()
         {
             string shown = Match("MiamiBeach", Settings.Replace("\"TimeLimit\":300", "\"TimeLimit\":1").Replace("\"TwoPointsRule\":false", "\"TwoPointsRule\":true"),
@@ -346,7 +358,7 @@ namespace Tests
         [Fact]
         public void ThePausingPlayerPausesAndResumesAndThePauseStopsOnLeaving()
         {
-            string shown = Match(Join(Ready, new[] { "tap Tab", "wait 2", "show" }));
+            string shown = Match(Join(Ready, new[] { "tap Tab", "wait 2", "tap Return", "wait 2", "show" }));
             Assert.Contains("PauseHeader: Player 1 Paused", shown);
             Assert.Contains("selected: ResumeBtn", shown);
             Assert.Contains("Label: Select", shown);
@@ -361,6 +373,10 @@ namespace Tests
             Assert.DoesNotContain("PauseHeader", shown);
             Assert.Equal(1f, Time.timeScale);
             Assert.Equal("Normal", AudioManager.instance.mixer.currentSnapshot.name);
+            shown = Run("tap Tab", "wait 2", "click ResumeBtn", "wait 2", "show");
+            Assert.DoesNotContain("PauseHeader", shown);
+            Assert.Contains("PauseHeader: Player 1 Paused", Run("tap Tab", "wait 2", "show"));
+            Run("tap Tab", "wait 2");
 
             shown = Run("tap Return", "wait 2", "show");
             Assert.Contains("PauseHeader: Player 2 Paused", shown);

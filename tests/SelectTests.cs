@@ -2,6 +2,7 @@
  * The select screen (jobs 6, 9, 10): both arrows pick characters, practice mode's second arrow,
  * the return-to-title prompt, the stage chooser, and the control mapper opened from the screen.
  */
+using System.Linq;
 using LorreNex.FinalSpike;
 using UnityEngine;
 using Xunit;
@@ -23,6 +24,8 @@ namespace Tests
             Assert.Null(Manager.currentSelectedCharacters[0]);
             Assert.DoesNotContain("Question", shown);
             Assert.Matches("Name: Marc\nLabel: Mass\nLevel: Very High[\\s\\S]*Name: Marc", shown);
+            Assert.Equal(new[] { "Mass", "Speed", "Jump", "Slide", "Stamina", "Stun", "Spike" },
+                System.Text.RegularExpressions.Regex.Matches(shown.Split("Name: ")[1], "Label: (\\w+)").Select(m => m.Groups[1].Value));
 
             shown = Run("tap F", "wait 2", "tap LeftArrow", "wait 2", "show");
             Assert.Contains("Name: Rosa\nLabel: Mass\nLevel: High", shown);

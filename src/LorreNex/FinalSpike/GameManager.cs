@@ -354,7 +354,7 @@ namespace LorreNex.FinalSpike
                     GameObject.Find("TgtScore").GetComponent<Text>().text = "Winner at: " +  ScoreLimit + " points";
 
 
-                    if (currentGameTime <= 0 && ballScript.hasScored)
+                    if (startingGameTime != -1 && currentGameTime <= 0 && ballScript.hasScored)
                     {
                         if (!twoPointsRule)
                         {

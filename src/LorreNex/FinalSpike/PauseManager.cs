@@ -110,8 +110,8 @@ namespace LorreNex.FinalSpike
                 }
             }
 
-            // regardless, a toggle will occur when a pause button is pressed
-            IsPaused = !IsPaused;
+            // the game stays paused while a player owns the pause
+            IsPaused = pauseOwner != null;
         }
 
         // this function is for exiting the game when a player is paused
@@ -126,6 +126,7 @@ namespace LorreNex.FinalSpike
 
             // also need to reset is paused to be safe
             IsPaused = false;
+            pauseOwner = null;
 
             // call ApplyNormalSnapshot to clear the volume.
             AudioManager.instance.ApplyNormalSnapshot();

@@ -55,7 +55,7 @@ namespace LorreNex.FinalSpike
                     statLabel.text = "Stamina";
                     break;
                 case "StunReduction":
-                    statLabel.text = "Stamina";
+                    statLabel.text = "Stun";
                     break;
                 case "SpikePower":
                     statLabel.text = "Spike";
