@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using LorreNex.FinalSpike;
 using UnityEngine;
 using UnityEngine.Rendering.PostProcessing;
@@ -154,6 +155,11 @@ namespace Tests
             shown = Run("wait 30", "show");
             Assert.Contains("P2: (10.96, -9.00) IDLE", shown);
             Assert.Contains("GroundSlide", shown);
+
+            // A second of running takes four steps, two each run cycle; standing still takes none.
+            shown = Run("down LeftArrow", "wait 60", "show");
+            Assert.Equal(4, Regex.Matches(shown, "SandStep[12]").Count);
+            Assert.DoesNotContain("SandStep", Run("up LeftArrow", "wait 60", "show"));
             Assert.Empty(Host.Exceptions);
         }
 
@@ -336,6 +342,10 @@ namespace Tests
             Assert.Equal("Marc_Victory", GameObject.Find("WinnerImage").GetComponent<Image>().sprite.name);
             Assert.Contains("scene: LoadingScreen", Run("tap F", "tap K", "wait 50", "show"));
             Assert.Contains("scene: MiamiBeach", Run("wait 40", "show"));
+            // The reloaded match starts again when both press Start, and the players move.
+            shown = Run(Join(Ready, new[] { "down D", "wait 30", "show", "up D" }));
+            Assert.Contains("P1Score: 0", shown);
+            Assert.Contains("P1: (-2.64, -9.00) RUNNING", shown);
             Assert.Empty(Host.Exceptions);
         }
 
@@ -376,7 +386,9 @@ namespace Tests
             shown = Run("tap Tab", "wait 2", "click ResumeBtn", "wait 2", "show");
             Assert.DoesNotContain("PauseHeader", shown);
             Assert.Contains("PauseHeader: Player 1 Paused", Run("tap Tab", "wait 2", "show"));
-            Run("tap Tab", "wait 2");
+            // The pause menu's restart reloads the stage, where both press Start again and the players move.
+            shown = Run(Join(new[] { "click RestartBtn", "wait 100" }, Ready, new[] { "down D", "wait 30", "show", "up D" }));
+            Assert.Contains("P1: (-2.64, -9.00) RUNNING", shown);
 
             shown = Run("tap Return", "wait 2", "show");
             Assert.Contains("PauseHeader: Player 2 Paused", shown);

@@ -46,14 +46,14 @@ namespace Rewired
         internal static readonly Keyboard keyboard = new Keyboard();
         private static List<Player> playerList;
         private static readonly List<Joystick> joysticks = new List<Joystick>();
-        private static string scene;
+        private static int sceneLoad = -1;
         // Rewired's FixedUpdate loop: in a fixed step, a key held in any frame since the last fixed step reads as pressed,
         // against the keys held at the last fixed step.
         internal static readonly HashSet<KeyCode> heldSinceFixed = new HashSet<KeyCode>(), heldAtFixed = new HashSet<KeyCode>();
 
         static ReInput()
         {
-            Host.ResetHooks += () => { config = null; scene = null; joysticks.Clear(); heldSinceFixed.Clear(); heldAtFixed.Clear(); };
+            Host.ResetHooks += () => { config = null; sceneLoad = -1; joysticks.Clear(); heldSinceFixed.Clear(); heldAtFixed.Clear(); };
             Host.FrameStart += () => heldSinceFixed.UnionWith(Host.HeldKeys);
             Host.PhysicsStep += () => { heldAtFixed.Clear(); heldAtFixed.UnionWith(Host.HeldKeys); heldSinceFixed.Clear(); };
         }
@@ -68,8 +68,8 @@ namespace Rewired
                 config = JsonSerializer.Deserialize<Config>(File.ReadAllText(Path.Combine(Host.DataPath, "ProjectSettings", "Input.json")), options);
                 playerList = config.players.Select(p => new Player(p)).ToList();
             }
-            if (scene == Host.ActiveScene) return;
-            scene = Host.ActiveScene;
+            if (sceneLoad == Host.SceneLoads) return;
+            sceneLoad = Host.SceneLoads;
             foreach (Player p in playerList) p.controllers.maps.SetAllMapsEnabled(true);
             ControllerConnectedEvent = ControllerDisconnectedEvent = ControllerPreDisconnectEvent = null;
         }

@@ -41,13 +41,14 @@ namespace UnityEngine
     {
         private RuntimeAnimatorController controller;
         private string playedState;
+        private float clipTime;
         internal readonly HashSet<string> triggers = new HashSet<string>();
         public bool applyRootMotion;
 
         public RuntimeAnimatorController runtimeAnimatorController
         {
             get { return controller; }
-            set { controller = value; playedState = null; triggers.Clear(); }
+            set { controller = value; playedState = null; clipTime = 0; triggers.Clear(); }
         }
         // Host-facing: the state last played, or the controller's first (default) state.
         public string currentStateName { get { return playedState ?? controller?.states.FirstOrDefault(); } }
@@ -64,9 +65,25 @@ namespace UnityEngine
         }
         public void Play(string stateName)
         {
-            if (HasState(0, StringToHash(stateName))) playedState = stateName;
+            if (!HasState(0, StringToHash(stateName))) return;
+            if (stateName != currentStateName) clipTime = 0;
+            playedState = stateName;
         }
-        public void SetTrigger(string name) { triggers.Add(name); }
+        // A trigger that names a state of the controller leads to it, as a transition from Any State does.
+        public void SetTrigger(string name) { triggers.Add(name); Play(name); }
+
+        // Animation events: the playing state's clip time runs on, looping at the clip's length, and each event passed
+        // calls its method on the components of this object, as SendMessage does.
+        private void Update()
+        {
+            if (controller == null || !controller.clips.TryGetValue(currentStateName, out var clip) || clip.Item1 <= 0) return;
+            float to = clipTime + Time.deltaTime;
+            foreach (var e in clip.Item2)
+                for (float t = e.Item2; t <= to; t += clip.Item1)
+                    if (t > clipTime)
+                        foreach (MonoBehaviour m in gameObject.GetComponents<MonoBehaviour>()) Host.Send(m, e.Item1);
+            clipTime = to % clip.Item1;
+        }
     }
 
     public class ParticleSystem : Component

@@ -2,6 +2,7 @@
 // available here): assets are read from the output folder's Resources/; prefabs are this stand-in's own JSON format.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
@@ -21,6 +22,20 @@ namespace UnityEngine
     public class RuntimeAnimatorController : Object
     {
         internal string[] states = new string[0];
+        // A state's clip length and its animation events (method, time in the clip), for the states whose line names them.
+        internal readonly Dictionary<string, Tuple<float, List<Tuple<string, float>>>> clips = new Dictionary<string, Tuple<float, List<Tuple<string, float>>>>();
+
+        // One state a line: its name, then optionally its clip's length and events as "Method@time", e.g. "Run 0.5 PlayStepSound@0.125".
+        internal static RuntimeAnimatorController Read(string file)
+        {
+            var lines = File.ReadAllLines(file).Select(l => l.Split(' ', StringSplitOptions.RemoveEmptyEntries)).Where(w => w.Length > 0).ToList();
+            var controller = new RuntimeAnimatorController { states = lines.Select(w => w[0]).ToArray() };
+            foreach (string[] w in lines.Where(w => w.Length > 1))
+                controller.clips[w[0]] = Tuple.Create(Number(w[1]), w.Skip(2).Select(e => e.Split('@')).Select(e => Tuple.Create(e[0], Number(e[1]))).ToList());
+            return controller;
+        }
+
+        private static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
     }
 
     public static class Resources
@@ -67,7 +82,7 @@ namespace UnityEngine
                     break;
                 case ".wav": asset = new AudioClip { length = WavLength(file) }; break;
                 default:
-                    asset = new RuntimeAnimatorController { states = File.ReadAllLines(file).Where(l => l.Trim().Length > 0).ToArray() };
+                    asset = RuntimeAnimatorController.Read(file);
                     break;
             }
             if (!(asset is GameObject)) asset.name = name;
