@@ -7,6 +7,7 @@ using System;
 using System.Reflection;
 using LorreNex.FinalSpike;
 using Rewired;
+using Rewired.Integration.UnityUI;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.EventSystems;
@@ -77,7 +78,7 @@ namespace Example
             entries.SetValue(Set(Activator.CreateInstance(entryType, true), "name", "Gamepad", "joystick",
                 Set(new Rewired.Data.Mapping.HardwareJoystickMap(), "guid", "00000000-0000-0000-0000-000000000001")), 0);
             Set(Obj("ControllerButtons", null, typeof(ControllerButtons)).GetComponent<ControllerButtons>(), "controllers", entries);
-            Obj("Rewired Event System", null, typeof(EventSystem));
+            Obj("Rewired Event System", null, typeof(EventSystem), typeof(RewiredStandaloneInputModule));
             Camera cam = Obj("Main Camera", null, typeof(Camera)).GetComponent<Camera>();
             cam.tag = "MainCamera";
             return audio;

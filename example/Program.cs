@@ -1,7 +1,7 @@
 /*
  * The host: does Unity's part for the game's scripts. It registers the scenes the scripts load,
- * opens Title (or the scene named by the first argument) and runs the commands read from standard
- * input, one a line, printing what `show` finds on the screen.
+ * opens Title (or the scene named by an argument; --exhibition starts the exhibition build) and
+ * runs the commands read from standard input, one a line, printing what `show` finds on the screen.
  */
 using System;
 
@@ -11,7 +11,7 @@ namespace Example
     {
         public static int Main(string[] args)
         {
-            Session.Start(args.Length > 0 ? args[0] : "Title");
+            Session.Start(args);
             string line;
             while (!Session.Ended && (line = Console.ReadLine()) != null)
             {

@@ -21,8 +21,12 @@ namespace Example
 
         public static bool Ended { get { return Host.QuitRequested; } }
 
-        public static void Start(string scene)
+        /// Starts as `dotnet run --project example -- [SCENE] [--exhibition]` does: --exhibition is the exhibition build's
+        /// switch, with which Start on the title goes straight to the select screen.
+        public static void Start(params string[] args)
         {
+            TitleScreenManager.ExhibitionMode = args.Contains("--exhibition");
+            string scene = args.FirstOrDefault(a => a != "--exhibition") ?? "Title";
             Scenes.Register();
             Host.Reset(1);
             // Only the title writes the match settings that a match reads: open it first when they are missing.
@@ -70,10 +74,12 @@ namespace Example
             GameObject target = GameObject.Find(name);
             if (target == null) { Console.WriteLine("click: no active object named " + name); return; }
             if (target.GetComponent<Selectable>() is Selectable s && !s.IsInteractable()) { Console.WriteLine("click: " + name + " is not interactable"); return; }
+            // Clicks go through the event system: none while the scene's is off (input stopped).
+            if (EventSystem.current == null) { Console.WriteLine("click: input is off"); return; }
             var pointer = new PointerEventData(EventSystem.current);
             foreach (IPointerEnterHandler h in target.GetComponents<IPointerEnterHandler>()) h.OnPointerEnter(pointer);
             foreach (IPointerDownHandler h in target.GetComponents<IPointerDownHandler>()) h.OnPointerDown(pointer);
-            if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(target);
+            EventSystem.current.SetSelectedGameObject(target);
             if (target.GetComponent<Button>() is Button button) button.onClick.Invoke();
             if (target.GetComponent<Toggle>() is Toggle toggle) toggle.isOn = !toggle.isOn;
             if (target.GetComponent<Slider>() is Slider slider && hasValue) slider.value = slider.minValue + value * (slider.maxValue - slider.minValue);

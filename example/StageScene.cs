@@ -91,11 +91,11 @@ namespace Example
             GameObject pause = UI("PauseManager", canvas, typeof(PauseManager));
             GameObject menu = UI("PauseMenu", pause, typeof(Image));
             Label("PauseHeader", menu, "");
-            PauseButton("ResumeBtn", menu, () => PauseManager.instance.StopPause());
-            PauseButton("RestartBtn", menu, () => GameManager.Instance.RestartGame());
-            PauseButton("CharaSelectBtn", menu, () => GameManager.Instance.ReturnToCharaSelect());
-            PauseButton("TitleBtn", menu, () => GameManager.Instance.ReturnToTitle());
-            PauseButton("QuitBtn", menu, () => GameManager.Instance.QuitGame());
+            PauseButton("ResumeBtn", menu, 2, () => PauseManager.instance.StopPause());
+            PauseButton("RestartBtn", menu, 1, () => GameManager.Instance.RestartGame());
+            PauseButton("CharaSelectBtn", menu, 0, () => GameManager.Instance.ReturnToCharaSelect());
+            PauseButton("TitleBtn", menu, -1, () => GameManager.Instance.ReturnToTitle());
+            PauseButton("QuitBtn", menu, -2, () => GameManager.Instance.QuitGame());
             GameObject prompts = UI("ButtonPrompts_Horizontal", pause);
             Prompt(prompts, "UISubmit", "Select");
             Prompt(prompts, "UICancel", "Back");
@@ -166,9 +166,10 @@ namespace Example
             UI("Pointer", rematch, typeof(Image)).At(-4, 0);
         }
 
-        private static void PauseButton(string name, GameObject menu, Action onClick)
+        // One below the other, for moving between them by keys.
+        private static void PauseButton(string name, GameObject menu, float y, Action onClick)
         {
-            Button(name, menu, onClick).gameObject.AddComponent<UIButtonSoundEvent>();
+            Button(name, menu, onClick).gameObject.At(0, y).AddComponent<UIButtonSoundEvent>();
         }
 
         private static void Prompt(GameObject parent, string action, string text)

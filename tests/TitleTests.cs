@@ -37,12 +37,9 @@ namespace Tests
         [Fact]
         public void ExhibitionModeGoesStraightToTheSelectScreen()
         {
-            TitleScreenManager.ExhibitionMode = true;
-            try
-            {
-                Assert.Contains("scene: SelectScreen", Play("Title", "wait 110", "tap Tab", "wait 150", "show"));
-            }
-            finally { TitleScreenManager.ExhibitionMode = false; }
+            // As `dotnet run --project example -- --exhibition` starts.
+            Example.Session.Start("--exhibition");
+            Assert.Contains("scene: SelectScreen", Run("wait 110", "tap Tab", "wait 150", "show"));
             Assert.Empty(Host.Exceptions);
         }
 
@@ -54,6 +51,26 @@ namespace Tests
             Assert.Contains("selected: MatchSettingsBtn", shown);
             Assert.Contains("Label: <sprite name=\"L\"> Back", shown);
             shown = Run("tap L", "wait 60", "show");
+            Assert.Contains("selected: StartBtn", shown);
+            Assert.Contains("UICancel", shown);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void MenusWorkByKeysAlone()
+        {
+            string shown = Title("tap S", "wait 1", "tap F", "wait 60", "show");
+            Assert.Contains("selected: MatchSettingsBtn", shown);
+            Assert.Contains("CursorMove, CharaSelect", shown);
+            // Into the match settings; down to the two-point toggle, flip it, down to Save and save.
+            Assert.Contains("selected: MatchPointDropdown", Run("tap F", "wait 60", "show"));
+            Run("tap S", "wait 1", "tap S", "wait 1", "tap S", "wait 1", "tap F", "wait 1", "tap S", "wait 1", "tap S", "wait 1");
+            Assert.True(GameObject.Find("TwoPointsToggle").GetComponent<Toggle>().isOn);
+            shown = Run("tap F", "wait 30", "show");
+            Assert.Contains("selected: MatchSaveBtn", shown);
+            Assert.Contains("MatchSettingSaveNotif: Settings saved!", shown);
+            Assert.True(FileIOUtil.ReadJsonFromFile(Data("MatchSettings.json"))["TwoPointsRule"].AsBool);
+            shown = Run("tap G", "wait 60", "show");
             Assert.Contains("selected: StartBtn", shown);
             Assert.Contains("UICancel", shown);
             Assert.Empty(Host.Exceptions);
@@ -96,6 +113,8 @@ namespace Tests
             Title("click OptionsBtn", "wait 60", "click SoundSettingsBtn", "wait 60");
             Assert.Equal(-20f, GameObject.Find("MusicSlider").GetComponent<Slider>().value);
             Assert.Equal(-10f, Mixer("SFXVolume"));
+            Run("tap D", "wait 1");
+            Assert.Equal(-10f, Mixer("MusicVolume"));
             string shown = Run("click MusicSlider 0.5", "click SFXSlider", "show", "tap F", "show");
             Assert.Equal(-30f, Mixer("MusicVolume"));
             Assert.Contains("Label: Play Sound", shown);
@@ -139,7 +158,8 @@ namespace Tests
         [Fact]
         public void VsReachesTheSelectScreenThroughTheLoadingScreen()
         {
-            Assert.Contains("scene: LoadingScreen", Title("click StartBtn", "wait 60", "click LocalVsBtn", "wait 100", "show"));
+            // Input is off once the choice is made: the second click is refused.
+            Assert.Contains("scene: LoadingScreen", Title("click StartBtn", "wait 60", "click LocalVsBtn", "wait 20", "click PracticeBtn", "wait 80", "show"));
             Assert.Equal(GameType.VS_SINGLES, GameManager.CurrentGameType);
             Assert.Contains("scene: SelectScreen", Run("wait 40", "show"));
             Assert.Empty(Host.Exceptions);

@@ -26,7 +26,7 @@ namespace UnityEngine.EventSystems
                 foreach (ISelectHandler h in Handlers<ISelectHandler>(selection)) Host.Guard(() => h.OnSelect(data));
         }
 
-        private static List<T> Handlers<T>(GameObject g)
+        internal static List<T> Handlers<T>(GameObject g)
         {
             return g.GetComponents<T>().Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToList();
         }

@@ -64,14 +64,19 @@ namespace UnityEngine.UI
         public void Select() { EventSystem.current?.SetSelectedGameObject(gameObject); }
     }
 
-    public class Button : Selectable
+    public class Button : Selectable, ISubmitHandler
     {
         public UnityEvent onClick = new UnityEvent();
+
+        // Submitting presses it, as a click does.
+        public void OnSubmit(BaseEventData eventData) { if (IsInteractable()) onClick.Invoke(); }
     }
 
-    public class Toggle : Selectable
+    public class Toggle : Selectable, ISubmitHandler
     {
         public bool isOn;
+
+        public void OnSubmit(BaseEventData eventData) { if (IsInteractable()) isOn = !isOn; }
     }
 
     public class Slider : Selectable
