@@ -26,7 +26,7 @@ namespace Rewired.Integration.UnityUI
             }
             var data = new BaseEventData(system);
             if (x != 0 || y != 0) Move(system, Mathf.Abs(x) > Mathf.Abs(y) ? new Vector2(Mathf.Sign(x), 0) : new Vector2(0, Mathf.Sign(y)));
-            else if (players.Any(p => p.GetButtonDown("UISubmit")) && system.currentSelectedGameObject != null)
+            else if (players.Any(p => p.GetButtonDown("UISubmit")))
                 foreach (ISubmitHandler h in EventSystem.Handlers<ISubmitHandler>(system.currentSelectedGameObject)) h.OnSubmit(data);
             if (players.Any(p => p.GetButtonDown("UICancel")) && system.currentSelectedGameObject != null)
                 foreach (ICancelHandler h in EventSystem.Handlers<ICancelHandler>(system.currentSelectedGameObject)) h.OnCancel(data);
