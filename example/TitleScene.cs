@@ -63,7 +63,7 @@ namespace Example
             Btn("SoundDefaultBtn", sound, -150, () => PlayerPrefs_FSpike.instance.DefaultAudioPrefs());
             Notice("SoundSettingSaveNotif", sound);
 
-            GameObject scroll = Kit.UI("Credits", credits, typeof(CreditsPageScroll));
+            GameObject scroll = Kit.UI("Credits", credits, typeof(CreditsPageScroll)).At(0, -600);
             Kit.Label("CreditsText", scroll, "CREDITS\nProgramming, art and music by the team\nThanks for playing!");
 
             ControlMapper mapper = controls.GetComponent<ControlMapper>();

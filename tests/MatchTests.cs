@@ -155,6 +155,9 @@ namespace Tests
             shown = Run("wait 30", "show");
             Assert.Contains("P2: (10.96, -9.00) IDLE", shown);
             Assert.Contains("GroundSlide", shown);
+            // A set that meets no ball swings and puts the hand's hitbox away again.
+            Run("tap L", "wait 40");
+            Assert.False(GameManager.Instance.P2.GetComponentInChildren<PlayerSpike>().HandActive);
 
             // A second of running takes four steps, two each run cycle; standing still takes none.
             shown = Run("down LeftArrow", "wait 60", "show");
@@ -271,6 +274,63 @@ namespace Tests
         }
 
         [Fact]
+        public void TheStaminaBarWarnsAndPulsesSlightlyInTheTopBandEachTimeItIsShown()
+        {
+            Match(Ready);
+            Transform bar = GameManager.Instance.P2.GetComponentInChildren<PlayerStaminaBar>().transform;
+            float size = bar.localScale.x;
+            for (int shown = 0; shown < 2; shown++)
+            {
+                Player(1).AddFatigue(3.5f);
+                float largest = 0;
+                for (int i = 0; i < 30; i++)
+                {
+                    Run("wait 1");
+                    largest = System.Math.Max(largest, bar.localScale.x);
+                }
+                Assert.Contains("StaminaText: !!", Run("show"));
+                Assert.InRange(largest, size * 1.001f, size * 1.02f);
+                Player(1).ResetFatigue();
+                Run("wait 30");
+            }
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void ABannerKeepsItsOwnTextSettingsAndItsFiveTexts()
+        {
+            Empty();
+            new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
+            BannerScript Banner(int textSize)
+            {
+                var banner = new GameObject("Banner", typeof(RectTransform), typeof(BannerScript)).GetComponent<BannerScript>();
+                banner.inputStrings = new string[2];
+                banner.textSize = textSize;
+                banner.direction = new Vector3(2, 0, 0);
+                return banner;
+            }
+            BannerScript small = Banner(30), large = Banner(60);
+            Frames(1);
+            small.StartBanner(new[] { "ONE", "TWO" });
+            small.StartBanner(new[] { "THREE", "FOUR" });
+            Frames(1);
+            Assert.Equal(5, small.transform.childCount);
+            Assert.All(small.GetComponentsInChildren<Text>(), text => Assert.Equal(30, text.fontSize));
+            Assert.Equal("FOUR", small.transform.GetChild(1).GetComponent<Text>().text);
+
+            // Started again after a ReInitialize, the same texts fade in and scroll.
+            small.StopBanner();
+            Frames(30);
+            small.ReInitialize();
+            small.StartBanner();
+            Vector3 start = small.transform.GetChild(0).position;
+            Frames(30);
+            Assert.Equal(1f, small.transform.GetChild(0).GetComponent<Text>().color.a);
+            Assert.NotEqual(start, small.transform.GetChild(0).position);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
         public void WhenTheClockRunsOutThePointEndsTheMatch()
         {
             string shown = Match("MiamiBeach", Settings.Replace("\"TimeLimit\":300", "\"TimeLimit\":1"), GameType.VS_SINGLES, Join(Ready, Dribble, new[] { "show" }));
@@ -307,15 +367,23 @@ namespace Tests
             Assert.Empty(Host.Exceptions);
         }
 
-        [Fact]
-        public void WithTheTwoPointRuleAOnePointLeadAtTimeUpDoesNotEndTheMatch()
+        [Theory]
+        [InlineData(300)]
+        [InlineData(1)]
+        public void WithTheTwoPointRuleAOnePointLeadAtTheLimitPlaysOnAndATwoPointLeadEndsTheMatch(int timeLimit)
         {
-            string shown = Match("MiamiBeach", Settings.Replace("\"TimeLimit\":300", "\"TimeLimit\":1").Replace("\"TwoPointsRule\":false", "\"TwoPointsRule\":true"),
-                GameType.VS_SINGLES, Join(Ready, Dribble, new[] { "wait 300", "show" }));
-            Assert.Contains("Timer: 0", shown);
+            string settings = Settings.Replace("\"ScoreLimit\":21", "\"ScoreLimit\":1").Replace("\"TimeLimit\":300", "\"TimeLimit\":" + timeLimit)
+                .Replace("\"TwoPointsRule\":false", "\"TwoPointsRule\":true").Replace("\"BallSwitch\":false", "\"BallSwitch\":true");
+            string shown = Match("MiamiBeach", settings, GameType.VS_SINGLES, Join(Ready, IntoNet, new[] { "wait 200", "show" }));
+            Assert.Contains("Timer: " + (timeLimit - 1), shown);
             Assert.DoesNotContain("GAME SET", shown);
             Assert.Equal(GameStates.PLAY, GameManager.Instance.CurrentGameState);
             Assert.Equal(1, GameManager.P2TeamScore);
+            Assert.Contains("Ball: (-10.00, -1.50) WAITING", shown);
+
+            shown = Run(Join(IntoNet, new[] { "show" }));
+            Assert.Contains("BGText: GAME SET!", shown);
+            Assert.Equal(2, GameManager.P2TeamScore);
             Assert.Empty(Host.Exceptions);
         }
 
@@ -340,7 +408,10 @@ namespace Tests
             Assert.Contains("SelectSlam, MatchEndSting", shown);
             Assert.Contains("music: Stopped", shown);
             Assert.Equal("Marc_Victory", GameObject.Find("WinnerImage").GetComponent<Image>().sprite.name);
-            Assert.Contains("scene: LoadingScreen", Run("tap F", "tap K", "wait 50", "show"));
+            // The choice is acted on once, so the banner has faded out before the screen goes black.
+            Run("tap F", "tap K", "wait 40");
+            Assert.Equal(0f, GameObject.Find("GameEndBanner").GetComponent<CanvasGroup>().alpha);
+            Assert.Contains("scene: LoadingScreen", Run("wait 40", "show"));
             Assert.Contains("scene: MiamiBeach", Run("wait 40", "show"));
             // The reloaded match starts again when both press Start, and the players move.
             shown = Run(Join(Ready, new[] { "down D", "wait 30", "show", "up D" }));
@@ -359,7 +430,7 @@ namespace Tests
             for (int i = 0; i < p2Down; i++) Run("tap DownArrow", "wait 20");
             Assert.Equal(p1Down, FindObjectsOfType<RematchManager>().Single(r => r.playerID == 0).CurrentOption);
             Assert.Equal(p2Down, FindObjectsOfType<RematchManager>().Single(r => r.playerID == 1).CurrentOption);
-            Assert.Contains("scene: LoadingScreen", Run("tap F", "tap K", "wait 50", "show"));
+            Assert.Contains("scene: LoadingScreen", Run("tap F", "tap K", "wait 80", "show"));
             Assert.Equal(scene, LoadScreenManager.sceneToLoad);
             Assert.Contains("scene: " + scene, Run("wait 40", "show"));
             Assert.Empty(Host.Exceptions);

@@ -84,6 +84,9 @@ namespace Tests
             Run("tap G", "wait 30");
             Assert.Equal(SelectScreenStates.CHARASELECT, SelectScreenManager.currentState);
             Assert.Equal(new string[2], Manager.currentSelectedCharacters);
+            // Both pick in the same frame: P1 chooses the stage.
+            Assert.Contains("SelectingPlayer: P1 CHOOSE A STAGE", Run("down F", "down K", "wait 1", "up F", "up K", "wait 30", "show"));
+            Run("tap G", "wait 30");
 
             shown = Run("tap F", "wait 2", "tap K", "wait 30", "tap UpArrow", "wait 10", "show");
             Assert.Contains("RandomText: RANDOM", shown);

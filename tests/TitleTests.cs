@@ -138,7 +138,7 @@ namespace Tests
             shown = Run("wait 1500", "show");
             Assert.Contains("selected: StartBtn", shown);
             Assert.Contains("VersionInfo", shown);
-            Assert.Equal(Vector3.zero, credits.localPosition);
+            Assert.Equal(new Vector3(0, -600, 0), credits.localPosition);
             Assert.Empty(Host.Exceptions);
         }
 

@@ -83,9 +83,12 @@ namespace LorreNex
             public override void ScoreEffects()
             {
                 AudioManager.instance.PlaySFX("Cheer");
-                foreach (Transform spec in GameObject.Find("Spectators").transform)
+                if (GameObject.Find("Spectators"))
                 {
-                    spec.GetComponent<SpectatorScript>().StartCheer(Random.Range(0f, cheerDelay));
+                    foreach (Transform spec in GameObject.Find("Spectators").transform)
+                    {
+                        spec.GetComponent<SpectatorScript>().StartCheer(Random.Range(0f, cheerDelay));
+                    }
                 }
             }
         }

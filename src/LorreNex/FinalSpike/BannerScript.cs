@@ -28,13 +28,12 @@ namespace LorreNex.FinalSpike
             DOTween.Init();
 
             bannerTextClone = Resources.Load("Prefabs/UIElements/BannerText") as GameObject;
-            bannerTextClone.GetComponent<Text>().font = bannerFont;
-            bannerTextClone.GetComponent<Text>().fontSize = textSize;
-            bannerTextClone.GetComponent<Text>().alignment = textAlignment;
 
             Vector3 viewportPoint = Camera.main.ScreenToViewportPoint(transform.position);
             viewportStartPos = new Vector3(viewportPoint.x, viewportPoint.y, viewportPoint.z);
-            bannerTexts = new System.Collections.Generic.List<GameObject>();
+            // texts made before a ReInitialize stay in the list, so StartBanner still reaches them
+            if (bannerTexts == null)
+                bannerTexts = new System.Collections.Generic.List<GameObject>();
         }
 
         public void ReInitialize()
@@ -62,11 +61,21 @@ namespace LorreNex.FinalSpike
 
         public void SetBannerText()
         {
+            // new texts replace the ones made before
+            foreach (GameObject oldText in bannerTexts)
+            {
+                Destroy(oldText);
+            }
+            bannerTexts.Clear();
+
             // this is a series of 5 banners
             for (int i = 0; i < 5; i++)
             {
                 GameObject bannerText = Instantiate(bannerTextClone, Vector3.zero, Quaternion.identity, gameObject.transform);
                 bannerText.transform.localPosition = Vector3.zero;
+                bannerText.GetComponent<Text>().font = bannerFont;
+                bannerText.GetComponent<Text>().fontSize = textSize;
+                bannerText.GetComponent<Text>().alignment = textAlignment;
                 bannerText.GetComponent<Text>().color = textColor;
                 bannerText.GetComponent<Text>().DOFade(0, 0);
 

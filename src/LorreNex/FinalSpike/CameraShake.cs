@@ -46,6 +46,7 @@ namespace LorreNex.FinalSpike
         IEnumerator ShakeCam(float shakeDuration, bool doHitstop)
         {
             float time = 0;
+            IsShaking = true;
 
             if (doHitstop)
             {

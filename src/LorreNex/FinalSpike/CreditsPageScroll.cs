@@ -46,7 +46,7 @@ namespace LorreNex.FinalSpike
             // Killing the transform's tweens first means a reset stops a running scroll before it
             // reaches OnComplete.
             DOTween.Kill(Instance.transform);
-            Instance.transform.localPosition = Vector3.zero;
+            Instance.transform.localPosition = creditsStartPos;
         }
 
     }

@@ -365,7 +365,7 @@ namespace LorreNex.FinalSpike
                         }
                         else
                         {
-                            if (P1TeamScore - 2 > P2TeamScore && P1TeamScore >= ScoreLimit || P2TeamScore - 2 > P1TeamScore && P2TeamScore >= ScoreLimit)
+                            if (P1TeamScore - 2 >= P2TeamScore && P1TeamScore >= ScoreLimit || P2TeamScore - 2 >= P1TeamScore && P2TeamScore >= ScoreLimit)
                             {
                                 SetGameState(GameStates.GAMEEND);
                             }
@@ -373,7 +373,7 @@ namespace LorreNex.FinalSpike
                     }
                     else
                     {
-                        if (P1TeamScore >= ScoreLimit || P2TeamScore >= ScoreLimit)
+                        if ((P1TeamScore >= ScoreLimit || P2TeamScore >= ScoreLimit) && (!twoPointsRule || Mathf.Abs(P1TeamScore - P2TeamScore) >= 2))
                         {
                             SetGameState(GameStates.GAMEEND);
                         }
@@ -562,6 +562,9 @@ namespace LorreNex.FinalSpike
 
                 switch (currentGameState)
                 {
+                    case GameStates.NONE:
+                        stateUpdate = null;
+                        break;
                     case GameStates.PREGAME:
                         stateUpdate = PreGameConfirmation;
                         break;
@@ -753,7 +756,7 @@ namespace LorreNex.FinalSpike
                 MakeText("P2 Out of Bounds!", BallRespawnTime, scoreMessageSpawnPos);
             }
 
-            if((startingGameTime > 0 && CurrentGameTime > 0) || startingGameTime < 0) // If non-infinity timer or infinity timer works
+            if((startingGameTime > 0 && CurrentGameTime > 0) || startingGameTime < 0 || twoPointsRule) // If non-infinity timer or infinity timer works, or the two-point rule plays on
                 BallServeAlertScript.instance.StartAlert(oppositeBall);
         }
 
@@ -830,7 +833,7 @@ namespace LorreNex.FinalSpike
                     break;
             }
 
-            if(CurrentGameType == GameType.PRACTICE || (P1TeamScore < ScoreLimit && P2TeamScore < ScoreLimit))
+            if(CurrentGameType == GameType.PRACTICE || (P1TeamScore < ScoreLimit && P2TeamScore < ScoreLimit) || (twoPointsRule && Mathf.Abs(P1TeamScore - P2TeamScore) < 2))
             {
                 int ballSpawnSide = -1;
 
@@ -843,7 +846,7 @@ namespace LorreNex.FinalSpike
                     ballSpawnSide = switchBallOnScore ? 0 : 1;
                 }
 
-                if ((startingGameTime > 0 && CurrentGameTime > 0) || startingGameTime < 0) // If non-infinity timer or infinity timer works
+                if ((startingGameTime > 0 && CurrentGameTime > 0) || startingGameTime < 0 || twoPointsRule) // If non-infinity timer or infinity timer works, or the two-point rule plays on
                     BallServeAlertScript.instance.StartAlert(ballSpawnSide);
             }            
         }

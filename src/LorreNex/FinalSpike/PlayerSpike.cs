@@ -4,7 +4,7 @@
  * components and picks the controller. Update turns Spike and Set button presses into DOTween
  * rotations. Each rotation ends in ReturnPos, which swings the hand back to zero. EndSpike then
  * hands the player a new state. Throughout, the hand's Collider2D and trail switch on during a
- * swing and off again through ActivateSpike and DeactivateSpike.
+ * swing and off again through ActivateSpike, DeactivateSpike and EndSpike.
  */
 using UnityEngine;
 using Rewired;
@@ -218,8 +218,8 @@ namespace LorreNex.FinalSpike
         }
 
         /// <summary>
-        /// Spike passes true, which turns the hitbox off before the hand returns. Set passes false.
-        /// EndSpike runs only after the return rotation completes.
+        /// Spike passes true, which turns the hitbox off before the hand returns. Set passes false,
+        /// so its hitbox stays on until EndSpike, which runs only after the return rotation completes.
         /// </summary>
         private void ReturnPos(bool disableHand)
         {
@@ -242,6 +242,7 @@ namespace LorreNex.FinalSpike
         {
             handSwingUp = false;
 
+            coll2D.enabled = false;
             trail.enabled = false;
             //if grounded
             if (parentRaycastCont.collisionsInfo.below && playerStateCtrl.isGrounded)

@@ -17,6 +17,7 @@ namespace LorreNex.FinalSpike
         /// <summary>
         /// Last band applied, where 0 is below half, 1 is from half up to three quarters and 2 is
         /// three quarters or more. Comparing against it stops the tweens restarting on every frame.
+        /// Hiding sets it to -1, so the band is applied again when the bar is shown.
         /// </summary>
         private int fatigueLevel;
         public bool staminaBarVisible;
@@ -47,6 +48,12 @@ namespace LorreNex.FinalSpike
                 //0
                 if (barImage.fillAmount < 0.5f && fatigueLevel != 0)
                 {
+                    if (fatigueLevel == 2)
+                    {
+                        transform.DOKill();
+                        transform.localScale = defaultScale;
+                    }
+
                     fatigueLevel = 0;
                     barImage.DOColor(Color.green, 0.5f);
                     GetComponentInChildren<Text>().DOText(string.Empty, 0f);
@@ -73,7 +80,7 @@ namespace LorreNex.FinalSpike
                     fatigueLevel = 2;
                     barImage.DOColor(Color.red, 0.5f);
                     GetComponentInChildren<Text>().DOText("!!", 0f);
-                    transform.DOPunchScale(defaultScale * 1.01f, 2f, 2, 0.25f).SetLoops(-1);
+                    transform.DOPunchScale(defaultScale * 0.01f, 2f, 2, 0.25f).SetLoops(-1);
                 }
             }
         }
@@ -92,6 +99,7 @@ namespace LorreNex.FinalSpike
             transform.DOKill();
             transform.localScale = defaultScale;
             GetComponentInChildren<Text>().DOText(string.Empty, 0f);
+            fatigueLevel = -1;
 
             GetComponent<CanvasGroup>().DOFade(0f, 0.25f);
             staminaBarVisible = false;

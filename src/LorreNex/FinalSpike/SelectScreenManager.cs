@@ -169,7 +169,7 @@ namespace LorreNex.FinalSpike
                         {
                             instance.stageChooser = 1;
                         }
-                        else if (instance.currentSelectedCharacters[1] != null && instance.currentSelectedCharacters[0] == null)
+                        else if (instance.currentSelectedCharacters[1] != null)
                         {
                             instance.stageChooser = 0;
                         }

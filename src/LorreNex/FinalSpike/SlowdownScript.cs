@@ -128,13 +128,13 @@ namespace LorreNex.FinalSpike
                     // Saturation drops by 1 per unpaused frame, so the total depends on frame
                     // rate: about 36 at 60 fps over 0.6 s.
                     ppv.profile.GetSetting<ColorGrading>().saturation.value -= 1; //to desaturate game colors
-                    // Compares the size sampled before the loop, not the current size, against the
-                    // target; while the test holds, both cameras shrink by 2 units per unscaled
-                    // second.
+                    // Compares the size sampled after the last shrink against the target; while the
+                    // test holds, both cameras shrink by 2 units per unscaled second.
                     if (currentCamSize - Time.unscaledDeltaTime > targetCamOrthoSize) //zoom only if the change in ortho size is bigger than the target ortho size
                     {
                         Camera.main.orthographicSize -= Time.unscaledDeltaTime * zoomMultiplier; //zoom in camera over timeScale
                         GameObject.FindGameObjectWithTag("EffectsCamera").GetComponent<Camera>().orthographicSize -= Time.unscaledDeltaTime * zoomMultiplier;
+                        currentCamSize = Camera.main.orthographicSize;
                     }
                 }
 

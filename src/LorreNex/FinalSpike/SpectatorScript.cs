@@ -24,7 +24,8 @@ namespace LorreNex.FinalSpike
             initPos = transform.position;
             body = GetComponent<SpriteRenderer>();
 
-            var headObj = GameObject.Instantiate(new GameObject(), transform);
+            var headObj = new GameObject();
+            headObj.transform.SetParent(transform, false);
             headObj.name = "Head";
             headObj.AddComponent<SpriteRenderer>();
             headObj.transform.localPosition = Vector3.up * 1.75f;

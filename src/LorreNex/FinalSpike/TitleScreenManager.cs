@@ -393,7 +393,7 @@ namespace LorreNex.FinalSpike
                     {
                         if (previousMenu != controlsMenu && currentMenu != controlsMenu)
                         {
-                            menuSwitchSequence.Append(previousMenu.transform.DOLocalMoveX(previousMenu.transform.position.x - 2500f, 0.25f));
+                            menuSwitchSequence.Append(previousMenu.transform.DOLocalMoveX(previousMenu.transform.localPosition.x - 2500f, 0.25f));
                             menuSwitchSequence.Append(currentMenu.transform.DOLocalMoveX(menuHomePos.x - 2500f, 0.0f));
                             menuSwitchSequence.AppendInterval(0.25f);
                             menuSwitchSequence.AppendCallback(() =>
