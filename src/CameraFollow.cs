@@ -29,7 +29,7 @@ public class CameraFollow : MonoBehaviour
         }
         else
         {
-            target = GameObject.Find("Player").transform;
+            target = GameObject.Find("Player")?.transform;
         }
     }
 }

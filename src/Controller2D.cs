@@ -40,6 +40,11 @@ public class Controller2D : MonoBehaviour
 		raycastCont.collisionsInfo.Reset();
 		raycastCont.collisionsInfo.oldDeltaMovement = _deltaMov;
 
+		if (_deltaMov.y < 0)
+		{
+			DescendSlope(ref _deltaMov);
+		}
+
 		// A zero x keeps the last facing direction, so the horizontal rays still probe that side
 		// when standing still.
 		if (_deltaMov.x != 0)
@@ -126,7 +131,7 @@ public class Controller2D : MonoBehaviour
 
 				// Runs for hits on steeper surfaces, and for other rays when no climb is under
 				// way, and treats them as walls.
-				if (!raycastCont.collisionsInfo.climbingSlope || slopeAngle >= maxSlopeAngle)
+				if (!raycastCont.collisionsInfo.climbingSlope || slopeAngle > maxSlopeAngle)
 				{
 					_deltaMov.x = (hit.distance - raycastCont.SkinWidth) * dirX;
 					// Shortening the ray makes later rays report only obstacles closer than this
@@ -306,9 +311,9 @@ public class Controller2D : MonoBehaviour
 
 			if (slopeAngle > maxSlopeAngle)
 			{
-				// Horizontal push is the vertical gap over tan of the angle, toward the normal's x
-				// side: at 60° a gap of 1 gives about 0.58.
-				_deltaMov.x						= Mathf.Abs(_deltaMov.y - currentHit.distance) / Mathf.Tan(slopeAngle * Mathf.Deg2Rad) * Mathf.Sign(currentHit.normal.x);
+				// Horizontal push is the drop left past the hit over tan of the angle, toward the
+				// normal's x side: at 60° a drop of 1 gives about 0.58.
+				_deltaMov.x						= (Mathf.Abs(_deltaMov.y) - currentHit.distance) / Mathf.Tan(slopeAngle * Mathf.Deg2Rad) * Mathf.Sign(currentHit.normal.x);
 				raycastCont.collisionsInfo.slopeAngle    = slopeAngle;
 				raycastCont.collisionsInfo.slidingDownSlope = true;
 				raycastCont.collisionsInfo.slopeNormal = currentHit.normal;
