@@ -58,6 +58,8 @@ public class AudioManager : MonoBehaviour {
 	    oneShotAudio = Resources.Load("Prefabs/OneShotAudio") as GameObject;
         DOTween.Init();
         instance = this;
+        musicAuSource = gameObject.AddComponent<AudioSource>();
+        soundAuSource = gameObject.AddComponent<AudioSource>();
 		music = new Dictionary<string, AudioClip>();
 		AudioClip[] clips = Resources.LoadAll<AudioClip>( "Audio/Music" );
 		foreach( AudioClip clip in clips )
@@ -218,6 +220,7 @@ public class AudioManager : MonoBehaviour {
     public void FXVolumeTest()
     {
         soundAuSource.clip = sounds["Select"];
+        soundAuSource.outputAudioMixerGroup = mixer.FindMatchingGroups("SFX")[0];
         soundAuSource.Play();
     }
 

@@ -66,6 +66,7 @@ public class DynamicTextScript : MonoBehaviour
 
     void DestroyObject()
     {
-        Destroy(this);
+        // FadeOut's one-second fade starts inSpeed after this wait, so the object goes when it ends
+        Destroy(gameObject, inSpeed + 1f);
     }
 }

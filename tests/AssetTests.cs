@@ -54,6 +54,46 @@ namespace Tests
             Assert.Contains("Jump", Host.SoundsStarted);
             Frames(181);
             Assert.True(source == null);
+
+            // The volume test plays the Select sound through the same group.
+            AudioManager.instance.FXVolumeTest();
+            Assert.Equal("Select", Host.SoundsStarted[Host.SoundsStarted.Count - 1]);
+            AudioSource test = AudioManager.instance.GetComponents<AudioSource>()[1];
+            Assert.True(test.isPlaying);
+            Assert.Same(mixer.FindMatchingGroups("Master/SFX")[0], test.outputAudioMixerGroup);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void MusicThatDoesNotLoopFadesAndStopsWithoutAnError()
+        {
+            Empty();
+            new GameObject("Prefs", typeof(PlayerPrefs_FSpike));
+            new GameObject("Audio", typeof(AudioManager)).GetComponent<AudioManager>().mixer = new AudioMixer("Mixer", new[] { "Master" }, new[] { "Normal" });
+            Frames(1);
+
+            AudioManager.PlayMusic(false, false, 0f);
+            AudioManager.FadeMusicOut(0.2f);
+            Frames(15);
+            AudioManager.StopMusic();
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void ADynamicTextFadesOutAfterItsLifetimeAndIsThenGone()
+        {
+            Empty();
+            var text = (GameObject)Object.Instantiate(Resources.Load("Prefabs/UIElements/DynamicText"), Vector3.zero, Quaternion.identity);
+            text.GetComponent<DynamicTextScript>().Config("P1 FAULT!!!", 1f);
+            CanvasGroup group = text.GetComponent<CanvasGroup>();
+
+            Frames(60);
+            Assert.Equal(1f, group.alpha);
+            Frames(60);
+            Assert.True(text != null);
+            Assert.InRange(group.alpha, 0.01f, 0.99f);
+            Frames(20);
+            Assert.True(text == null);
             Assert.Empty(Host.Exceptions);
         }
 
