@@ -29,7 +29,7 @@ public class ButtonPromptScript : MonoBehaviour
 
     public const float PROMPT_DEFAULT_TOGGLE_TIME = 0.25f;
 
-    bool promptIsShowing;
+    bool promptIsShowing = true;
 
     public bool buttonsOnly = true;
     public bool useAxisCont
@@ -195,7 +195,11 @@ public class ButtonPromptScript : MonoBehaviour
                             break;
                         }
                     }
-                    if (!string.IsNullOrEmpty(keyCodeString) && kbImages.ContainsKey(keyCodeString)) buttonImgs_UnityUI[index].sprite = kbImages[keyCodeString];
+                    if (!string.IsNullOrEmpty(keyCodeString) && kbImages.ContainsKey(keyCodeString))
+                    {
+                        if (buttonImgs_UnityUI != null) buttonImgs_UnityUI[index].sprite = kbImages[keyCodeString];
+                        else if (buttonImgs_SpriteRenderer != null) buttonImgs_SpriteRenderer[index].sprite = kbImages[keyCodeString];
+                    }
                     else if (string.IsNullOrEmpty(keyCodeString) || !kbImages.ContainsKey(keyCodeString))
                     {
                         Debug.Log("Couldn't find key " + keyCodeString + " in dictionary");
@@ -262,7 +266,9 @@ public class ButtonPromptScript : MonoBehaviour
                 {
                     string matchToReplace = matches[i].Groups[1].Value;
                     InputAction action = ReInput.mapping.GetAction(matchToReplace);
+                    if (action == null) continue;
                     ActionElementMap aem = ReInput.players.GetPlayer(playerID).controllers.maps.GetFirstElementMapWithAction(activeController, action.id, false);
+                    if (aem == null) continue;
                     string replacementText = activeController != ReInput.players.GetPlayer(playerID).controllers.Keyboard ?
                         ControllerButtons.GetButton((activeController as Joystick).hardwareTypeGuid, aem.elementIdentifierId, aem.axisRange).name :
                         kbImages[aem.keyCode.ToString()].name;
@@ -353,7 +359,7 @@ public class ButtonPromptScript : MonoBehaviour
 
     public void TogglePrompt(float timeToFade)
     {
-        float fadeValue = promptIsShowing ? 1 : 0;
+        float fadeValue = promptIsShowing ? 0 : 1;
         float fadeTime = timeToFade;
         if (!GetComponent<CanvasGroup>())
         {

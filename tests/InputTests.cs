@@ -79,5 +79,38 @@ namespace Tests
             Run("disconnect");
             Assert.Equal("F", glyph.sprite.name);
         }
+
+        [Fact]
+        public void ASpritePromptShowsAnAxisKeyKeepsAnUnknownTagAndToggles()
+        {
+            Empty();
+            new GameObject("ControllerManager", typeof(ControllerManager));
+            var prompt = new GameObject("Prompt");
+            SpriteRenderer glyph = new GameObject("Glyph", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+            glyph.transform.SetParent(prompt.transform, false);
+            TMP_Text label = new GameObject("Label", typeof(RectTransform), typeof(TMP_Text)).GetComponent<TMP_Text>();
+            label.transform.SetParent(prompt.transform, false);
+            ButtonPromptScript script = prompt.AddComponent<ButtonPromptScript>();
+            script.prompts = new[] { "UIHorizontal" };
+            script.axisContributionsToCheck = new[] { Rewired.Pole.Positive };
+            script.buttonsOnly = false;
+            script.customTextKey = "<~Nope~> Move";
+            script.textColor = Color.white;
+
+            Frames(1);
+            Assert.Equal("D", glyph.sprite.name);
+            Assert.Equal("<sprite name=\"Nope\"> Move", label.text);
+
+            script.ShowPrompt();
+            Frames(30);
+            script.TogglePrompt(ButtonPromptScript.PROMPT_DEFAULT_TOGGLE_TIME);
+            Frames(30);
+            Assert.Equal(0f, label.alpha);
+            Assert.Equal(0f, glyph.color.a);
+            script.TogglePrompt(ButtonPromptScript.PROMPT_DEFAULT_TOGGLE_TIME);
+            Frames(30);
+            Assert.Equal(1f, label.alpha);
+            Assert.Empty(Host.Exceptions);
+        }
     }
 }
