@@ -85,7 +85,7 @@ public class Controller2D : MonoBehaviour
 			Vector2 rayOrig = (dirX == -1) ? raycastCont.raycastOrigins.bottomLeft : raycastCont.raycastOrigins.bottomRight;
 
 			rayOrig += Vector2.up * (raycastCont.HRaySpacing * i);
-			RaycastHit2D hit = Physics2D.Raycast(rayOrig, Vector2.right * dirX, raycastLength, (int)raycastCont.collMask);
+			RaycastHit2D hit = Physics2D.Raycast(rayOrig, Vector2.right * dirX, raycastLength, raycastCont.collMask);
 
 			Debug.DrawRay(rayOrig, Vector2.right * dirX, Color.yellow);
 
@@ -171,7 +171,7 @@ public class Controller2D : MonoBehaviour
 			// Adding the x step casts from where the horizontal pass has already moved the box.
 			rayOrig += Vector2.right * (raycastCont.VRaySpacing * i + _deltaMov.x); //modify the starting horizontal raycast position when casting up or down
 
-			RaycastHit2D hit = Physics2D.Raycast(rayOrig, Vector2.up * dirY, raycastLength, (int)raycastCont.collMask);
+			RaycastHit2D hit = Physics2D.Raycast(rayOrig, Vector2.up * dirY, raycastLength, raycastCont.collMask);
 
 			Debug.DrawRay(rayOrig, Vector2.up * dirY, Color.red);
 			if (hit) //collisions happened
@@ -200,7 +200,7 @@ public class Controller2D : MonoBehaviour
 			raycastLength = Mathf.Abs(_deltaMov.x) + raycastCont.SkinWidth;
 
 			Vector2 slopeRayOrig = ((dirX == -1) ? raycastCont.raycastOrigins.bottomLeft : raycastCont.raycastOrigins.bottomRight) + Vector2.up * _deltaMov.y;
-			RaycastHit2D hit2 = Physics2D.Raycast(slopeRayOrig, Vector2.right * dirX, raycastLength, (int)raycastCont.collMask);
+			RaycastHit2D hit2 = Physics2D.Raycast(slopeRayOrig, Vector2.right * dirX, raycastLength, raycastCont.collMask);
 
 			if (hit2)
 			{
@@ -247,9 +247,9 @@ public class Controller2D : MonoBehaviour
 	protected virtual void DescendSlope(ref Vector2 _deltaMov)
 	{
 		// fix for flickering while walking down slopes
-		RaycastHit2D maxSlopeHitLeft	= Physics2D.Raycast(raycastCont.raycastOrigins.bottomLeft, Vector2.down, Mathf.Abs(_deltaMov.y) + raycastCont.SkinWidth, (int)raycastCont.collMask);
+		RaycastHit2D maxSlopeHitLeft	= Physics2D.Raycast(raycastCont.raycastOrigins.bottomLeft, Vector2.down, Mathf.Abs(_deltaMov.y) + raycastCont.SkinWidth, raycastCont.collMask);
 		// Two short downward rays from the bottom corners, reaching just past the vertical step.
-		RaycastHit2D maxSlopeHitRight	= Physics2D.Raycast(raycastCont.raycastOrigins.bottomRight, Vector2.down, Mathf.Abs(_deltaMov.y) + raycastCont.SkinWidth, (int)raycastCont.collMask);
+		RaycastHit2D maxSlopeHitRight	= Physics2D.Raycast(raycastCont.raycastOrigins.bottomRight, Vector2.down, Mathf.Abs(_deltaMov.y) + raycastCont.SkinWidth, raycastCont.collMask);
 
 		// Exactly one corner must hit; SlideDownSlope ignores the corner that missed.
 		if (maxSlopeHitLeft ^ maxSlopeHitRight)
@@ -265,7 +265,7 @@ public class Controller2D : MonoBehaviour
 			// in the moving direction.
 			Vector2 rayOrig		= (dirX == -1) ? raycastCont.raycastOrigins.bottomRight : raycastCont.raycastOrigins.bottomLeft;
 
-			RaycastHit2D hit	= Physics2D.Raycast(rayOrig, -Vector2.up, Mathf.Infinity, (int)raycastCont.collMask);
+			RaycastHit2D hit	= Physics2D.Raycast(rayOrig, -Vector2.up, Mathf.Infinity, raycastCont.collMask);
 
 			if (hit)
 			{

@@ -18,7 +18,7 @@ public class WaterReflectionSpawnerScript : MonoBehaviour
         waterReflectionPrefab = Resources.Load("Prefabs/Game Objects/WaterReflection") as GameObject;
         for(int i = 0; i < numReflections; i++)
         {
-            GameObject ref1 = Instantiate(waterReflectionPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject ref1 = Instantiate(waterReflectionPrefab, Vector3.zero, Quaternion.identity);
             ref1.transform.SetParent(transform);
             // Copy i sits at local (xOffset*i, yOffset). For example, xOffset 2 with three copies
             // gives x positions 0, 2 and 4.

@@ -19,7 +19,7 @@ namespace LorreNex
                 GameObject playerPrefab = Resources.Load("Prefabs/Characters/Blank_Raycast") as GameObject;
                 GameObject newPlayer;
 
-                newPlayer = (GameObject)Instantiate(playerPrefab, newPosition, newRotation);
+                newPlayer = Instantiate(playerPrefab, newPosition, newRotation);
                 newPlayer.name = nameRef;
 
                 //Call this AFTER the name is changed, but BEFORE anything else is called

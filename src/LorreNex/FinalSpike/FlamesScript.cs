@@ -13,7 +13,7 @@ namespace LorreNex.FinalSpike
     {
         private void Start()
         {
-            GetComponent<SpriteRenderer>().flipX = ((int)Mathf.Sign(GameManager.Instance.Ball.GetComponent<PhysicsObject_Raycast>().CurrentVelocity.x) == 1) ? false : true;
+            GetComponent<SpriteRenderer>().flipX = (Mathf.Sign(GameManager.Instance.Ball.GetComponent<PhysicsObject_Raycast>().CurrentVelocity.x) == 1) ? false : true;
         }
 
         private void Update()

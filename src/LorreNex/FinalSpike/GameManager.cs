@@ -903,7 +903,7 @@ namespace LorreNex.FinalSpike
 
         public static void MakeText(string textToMake, float textLifetime, Vector3 pos)
         {
-            GameObject newText = (GameObject)Instantiate(Instance.dynamicTextPrefab, Vector3.zero, Quaternion.identity);
+            GameObject newText = Instantiate(Instance.dynamicTextPrefab, Vector3.zero, Quaternion.identity);
             newText.GetComponent<RectTransform>().SetParent(Instance.gameHud.GetComponentInParent<Canvas>().transform, false);
             newText.GetComponent<RectTransform>().position = pos;
             newText.GetComponent<DynamicTextScript>().Config(textToMake, textLifetime);

@@ -102,7 +102,7 @@ namespace LorreNex.FinalSpike
             // Only direct children get the layer, while deeper descendants keep their own.
             foreach(Transform child in transform)
             { 
-                child.gameObject.layer = (int)this.gameObject.layer;
+                child.gameObject.layer = gameObject.layer;
             }
         }
 

@@ -23,7 +23,7 @@ namespace LorreNex.FinalSpike
 
         void SpawnWave()
         {
-            GameObject wave = Instantiate(wavePrefab, transform, false) as GameObject;
+            GameObject wave = Instantiate(wavePrefab, transform, false);
 
             wave.GetComponent<SpriteRenderer>().color = GetComponent<SpriteRenderer>().color;
             // For example, a prefab at local y 0 with waveYOffset 0.05 ends up at 0.15 - 0.05 =
