@@ -94,7 +94,6 @@ public class AudioManager : MonoBehaviour {
 
         if (playMusicOnAwake)
         {
-            string currentSceneName = SceneManager.GetActiveScene().name;
             // loop is always true here, so playback at start uses the Introloop asset, and
             // fadeMusicOnPlay decides whether to use a one-second fade.
             PlayMusic(true, fadeMusicOnPlay, 1);

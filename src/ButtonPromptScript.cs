@@ -360,28 +360,27 @@ public class ButtonPromptScript : MonoBehaviour
     public void TogglePrompt(float timeToFade)
     {
         float fadeValue = promptIsShowing ? 0 : 1;
-        float fadeTime = timeToFade;
         if (!GetComponent<CanvasGroup>())
         {
-            if (buttonLabel_TextMeshPro != null) buttonLabel_TextMeshPro.DOFade(fadeValue, fadeTime).SetUpdate(true);
+            if (buttonLabel_TextMeshPro != null) buttonLabel_TextMeshPro.DOFade(fadeValue, timeToFade).SetUpdate(true);
             if (buttonImgs_SpriteRenderer != null)
             {
                 foreach (SpriteRenderer img in buttonImgs_SpriteRenderer)
                 {
-                    img.DOFade(fadeValue, fadeTime).SetUpdate(true);
+                    img.DOFade(fadeValue, timeToFade).SetUpdate(true);
                 }
             }
             else if (buttonImgs_UnityUI != null)
             {
                 foreach (Image img in buttonImgs_UnityUI)
                 {
-                    img.DOFade(fadeValue, fadeTime).SetUpdate(true);
+                    img.DOFade(fadeValue, timeToFade).SetUpdate(true);
                 }
             }
         }
         else
         {
-            GetComponent<CanvasGroup>().DOFade(fadeValue, fadeTime).SetUpdate(true);
+            GetComponent<CanvasGroup>().DOFade(fadeValue, timeToFade).SetUpdate(true);
         }
         promptIsShowing = !promptIsShowing;
     }

@@ -92,7 +92,6 @@ public class ControllerButtons : MonoBehaviour
                 // The resource path is Images/UI/, then imgFolderLoc, then the name stored under
                 // the index's string key; for example, j=3 reads key "3".
                 string buttonPath = "Images/UI/" + lookupTable[Instance.controllers[i].joystick.Guid.ToString()]["imgFolderLoc"] + lookupTable[Instance.controllers[i].joystick.Guid.ToString()]["buttonInfo"][j.ToString()].Value;
-                string loggerPath = lookupTable[Instance.controllers[i].joystick.Guid.ToString()]["imgFolderLoc"] + lookupTable[Instance.controllers[i].joystick.Guid.ToString()]["buttonInfo"][j.ToString()].Value;
                 b.elementIdentifierId = j;
 
                 if (Resources.Load<Sprite>(buttonPath) == null)

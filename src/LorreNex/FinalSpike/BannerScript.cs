@@ -29,8 +29,7 @@ namespace LorreNex.FinalSpike
 
             bannerTextClone = Resources.Load("Prefabs/UIElements/BannerText") as GameObject;
 
-            Vector3 viewportPoint = Camera.main.ScreenToViewportPoint(transform.position);
-            viewportStartPos = new Vector3(viewportPoint.x, viewportPoint.y, viewportPoint.z);
+            viewportStartPos = Camera.main.ScreenToViewportPoint(transform.position);
             // texts made before a ReInitialize stay in the list, so StartBanner still reaches them
             if (bannerTexts == null)
                 bannerTexts = new System.Collections.Generic.List<GameObject>();

@@ -392,8 +392,6 @@ namespace LorreNex.FinalSpike
 
         public void ToggleReturnToMainPrompt(int cancelingPlayer)
         {
-            bool isEnabled = true;
-
             returnMenu.SetActive(!returnMenu.activeSelf);
 
             bool isActive = returnMenu.activeInHierarchy;
@@ -411,7 +409,7 @@ namespace LorreNex.FinalSpike
                     ControllerManager.player2.controllers.maps.SetMapsEnabled(true, "UI");
                     SetSelectState(SelectScreenStates.CHARASELECT);
                     break;
-                case true when isEnabled:
+                case true:
                     GameObject.Find("Rewired Event System").GetComponent<UnityEngine.EventSystems.EventSystem>().SetSelectedGameObject(returnMenu.transform.Find("YesBtn").gameObject);
                     GameObject.Find("CancelerPlayer").GetComponent<Text>().text = "P" + (cancelingPlayer + 1) + ":";
                     p1Icon.SetActive(false);

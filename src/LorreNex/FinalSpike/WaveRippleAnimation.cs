@@ -46,7 +46,7 @@ namespace LorreNex.FinalSpike
             waveSequence.Insert(0, GetComponent<SpriteRenderer>().DOFade(1, waveSpeed/4));
             waveSequence.Insert(0, transform.DOLocalMove(endPos, waveSpeed));
 
-            waveSequence.InsertCallback(waveSpeed/2, () => { var sprRend = GetComponent<SpriteRenderer>(); sprRend.sortingOrder--; });
+            waveSequence.InsertCallback(waveSpeed/2, () => { GetComponent<SpriteRenderer>().sortingOrder--; });
 
             // With waveSpeed 3 the fade-out runs from 2.25 s to 3.75 s, after the move ends at 3
             // s, so the appended destroy fires at 3.75 s.
