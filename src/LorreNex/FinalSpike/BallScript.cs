@@ -829,10 +829,10 @@ namespace LorreNex.FinalSpike
                                 // other layer leaves the ball's layer unchanged.
                                 switch (currentHit.transform.gameObject.layer)
                                 {
-                                    case 13:
+                                    case (int)PlayerState.PlayerLayers.P1Layer:
                                         gameObject.layer = 16;
                                         break;
-                                    case 14:
+                                    case (int)PlayerState.PlayerLayers.P2Layer:
                                         gameObject.layer = 15;
                                         break;
                                     default:
@@ -871,10 +871,10 @@ namespace LorreNex.FinalSpike
                             // Apply effects depending on the charged state of the ball
                             switch (currentHit.transform.gameObject.layer)
                             {
-                                case 13:
+                                case (int)PlayerState.PlayerLayers.P1Layer:
                                     gameObject.layer = 16;
                                     break;
-                                case 14:
+                                case (int)PlayerState.PlayerLayers.P2Layer:
                                     gameObject.layer = 15;
                                     break;
                                 default:
@@ -925,10 +925,10 @@ namespace LorreNex.FinalSpike
                     // Apply effects depending on the charged state of the ball
                     switch (currentHit.transform.gameObject.layer)
                     {
-                        case 13:
+                        case (int)PlayerState.PlayerLayers.P1Layer:
                             gameObject.layer = 16;
                             break;
-                        case 14:
+                        case (int)PlayerState.PlayerLayers.P2Layer:
                             gameObject.layer = 15;
                             break;
                         default:
