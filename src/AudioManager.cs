@@ -13,7 +13,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.Audio;
 using System.Collections.Generic;
 using DG.Tweening;
-using AudioType = System.String;
 
 public class AudioManager : MonoBehaviour {
     public static AudioManager instance;
@@ -137,7 +136,7 @@ public class AudioManager : MonoBehaviour {
         }
     }
 
-    public void PlayMusicOneShot(AudioType key)
+    public void PlayMusicOneShot(string key)
     {
         // When the prefab failed to load, a new GameObject with an AudioSource is used as the
         // template instead.
@@ -186,7 +185,7 @@ public class AudioManager : MonoBehaviour {
         }
     }
 
-    public void PlaySFX(AudioType key, float volume)
+    public void PlaySFX(string key, float volume)
     {
         if (oneShotAudio == null)
             oneShotAudio = Resources.Load("Prefabs/OneShotAudio") as GameObject;
@@ -204,7 +203,7 @@ public class AudioManager : MonoBehaviour {
     /// <summary>
     /// Works like the overload above but keeps the prefab's own AudioSource volume.
     /// </summary>
-    public void PlaySFX(AudioType key)
+    public void PlaySFX(string key)
     {
         if (oneShotAudio == null)
             oneShotAudio = Resources.Load("Prefabs/OneShotAudio") as GameObject;

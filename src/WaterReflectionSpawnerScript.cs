@@ -18,11 +18,11 @@ public class WaterReflectionSpawnerScript : MonoBehaviour
         waterReflectionPrefab = Resources.Load("Prefabs/Game Objects/WaterReflection") as GameObject;
         for(int i = 0; i < numReflections; i++)
         {
-            GameObject ref1 = Instantiate(waterReflectionPrefab, Vector3.zero, Quaternion.identity);
-            ref1.transform.SetParent(transform);
+            GameObject reflection = Instantiate(waterReflectionPrefab, Vector3.zero, Quaternion.identity);
+            reflection.transform.SetParent(transform);
             // Copy i sits at local (xOffset*i, yOffset). For example, xOffset 2 with three copies
             // gives x positions 0, 2 and 4.
-            ref1.transform.localPosition = localPos + (Vector3.right * xOffset) * i;
+            reflection.transform.localPosition = localPos + (Vector3.right * xOffset) * i;
         }
     }
 

@@ -18,7 +18,7 @@ namespace LorreNex.FinalSpike
 
         private bool playBanner = false;
         private System.Collections.Generic.List<GameObject> bannerTexts;
-        private GameObject bannerTextClone;
+        private GameObject bannerTextPrefab;
 
         private Vector3 viewportStartPos;
         private Text bannerTextReference;
@@ -27,7 +27,7 @@ namespace LorreNex.FinalSpike
         {
             DOTween.Init();
 
-            bannerTextClone = Resources.Load("Prefabs/UIElements/BannerText") as GameObject;
+            bannerTextPrefab = Resources.Load("Prefabs/UIElements/BannerText") as GameObject;
 
             viewportStartPos = Camera.main.ScreenToViewportPoint(transform.position);
             // texts made before a ReInitialize stay in the list, so StartBanner still reaches them
@@ -70,7 +70,7 @@ namespace LorreNex.FinalSpike
             // this is a series of 5 banners
             for (int i = 0; i < 5; i++)
             {
-                GameObject bannerText = Instantiate(bannerTextClone, Vector3.zero, Quaternion.identity, gameObject.transform);
+                GameObject bannerText = Instantiate(bannerTextPrefab, Vector3.zero, Quaternion.identity, gameObject.transform);
                 bannerText.transform.localPosition = Vector3.zero;
                 bannerText.GetComponent<Text>().font = bannerFont;
                 bannerText.GetComponent<Text>().fontSize = textSize;
@@ -99,7 +99,7 @@ namespace LorreNex.FinalSpike
         {
             for (int i = 0; i < bannerTexts.Count; i++)
             {
-                bannerTexts[i].transform.localPosition = new Vector3(-(bannerTextClone.GetComponent<RectTransform>().rect.width * i * 0.7f), 0, 0);
+                bannerTexts[i].transform.localPosition = new Vector3(-(bannerTextPrefab.GetComponent<RectTransform>().rect.width * i * 0.7f), 0, 0);
             }
         }
 

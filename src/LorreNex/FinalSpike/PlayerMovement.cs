@@ -202,7 +202,7 @@ namespace LorreNex.FinalSpike {
             // The handler was chosen before the jump checks above. A jump from IDLE therefore
             // still runs GroundedMovement in that step, with below already cleared by StartJump.
             if(stateUpdate != null) { stateUpdate(); }
-        } // END ComputerVelocity //
+        } // END ComputeVelocity //
 
         /// <summary>
         /// Moves the object Left or Right while in contact with the ground.
@@ -246,7 +246,7 @@ namespace LorreNex.FinalSpike {
             }
 
             if(thisPlayer.GetButton("Crouch") && thisPlayer.GetButtonDown("Jump")) { StartSlide(); }
-        } // END GroundMovement //
+        } // END GroundedMovement //
 
         /// <summary>
         /// While crouching, cancels velocity. If player holds and releases crouch button when the player crouches instead, the player returns to idle.
