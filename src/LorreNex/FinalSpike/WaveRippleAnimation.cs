@@ -32,7 +32,7 @@ namespace LorreNex.FinalSpike
             endPos = transform.localPosition;
             // The end point rises by vertOffset minus WaveSpawnerScript.WaveYStart from the
             // ripple's own start position.
-            endPos.y += (vertOffset + -WaveSpawnerScript.WaveYStart);
+            endPos.y += (vertOffset - WaveSpawnerScript.WaveYStart);
 
             // Shared by all ripples: it keeps the first nonzero sorting order seen, since zero
             // counts as not yet set.

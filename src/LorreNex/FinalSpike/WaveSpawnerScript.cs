@@ -28,7 +28,7 @@ namespace LorreNex.FinalSpike
             wave.GetComponent<SpriteRenderer>().color = GetComponent<SpriteRenderer>().color;
             // For example, a prefab at local y 0 with waveYOffset 0.05 ends up at 0.15 - 0.05 =
             // 0.10.
-            wave.transform.localPosition = new Vector3(wave.transform.localPosition.x, wave.transform.localPosition.y + waveYStart + (-waveYOffset), wave.transform.localPosition.z);
+            wave.transform.localPosition = new Vector3(wave.transform.localPosition.x, wave.transform.localPosition.y + waveYStart - waveYOffset, wave.transform.localPosition.z);
         }
     }
 }
