@@ -1,5 +1,5 @@
 /*
- * The select screen (jobs 6, 9, 10): both arrows pick characters, practice mode's second arrow,
+ * The select screen: both arrows pick characters, practice mode's second arrow,
  * the return-to-title prompt, the stage chooser, and the control mapper opened from the screen.
  */
 using System.Linq;
